@@ -129,6 +129,71 @@ for lay in imLays do
             Display_CADLINE.IsEnabled = true;
         }
 
+        /// <summary>
+        /// A tick unfreezes the layer that PasteCad_Click puts the CAD lines on, so that they can
+        /// be picked; no tick freezes it again.
+        /// </summary>
+        private void CheckBox_CADLINE(object sender, RoutedEventArgs e)
+        {
+            string frozen = Enabled_CADLINE.IsChecked == true ? "false" : "true";
+            MaxscriptSDK.ExecuteMaxscriptCommand(@"try((LayerManager.getLayerFromName ""CAD_Renderbus"").isfrozen = " + frozen + ")catch()");
+        }
+
+        /// <summary>
+        /// Gives each selected shape, such as the CAD lines, an Extrude modifier of the given
+        /// height; 0 leaves a capped plate.
+        /// </summary>
+        private static void Extrude_Selected_Shapes(int height)
+        {
+            MaxscriptSDK.ExecuteMaxscriptCommand(@"try(
+	for s in selection where superclassof s == shape do addModifier s (Extrude amount:" + height + @" capStart:on capEnd:on)
+)catch()");
+        }
+
+        private void One_wall_Button_Click(object sender, RoutedEventArgs e)
+        {
+            Extrude_Selected_Shapes(2800);
+        }
+
+        private void One_door_Button_Click(object sender, RoutedEventArgs e)
+        {
+            Extrude_Selected_Shapes(2100);
+        }
+
+        private void One_floor_Button_Click(object sender, RoutedEventArgs e)
+        {
+            Extrude_Selected_Shapes(0);
+        }
+
+        private string Top_Asset_File;
+
+        private void Get_Top_Asset_File_Click(object sender, RoutedEventArgs e)
+        {
+            var openFileDialog = new Microsoft.Win32.OpenFileDialog();
+            if (InitialDialog(openFileDialog, "Open", "Max files (*.max)|*.max"))
+            {
+                Top_Asset_File = openFileDialog.FileName;
+            }
+        }
+
+        /// <summary>
+        /// Merges the picked ceiling file into the scene with its objects selected.
+        /// </summary>
+        private void Create_Top_Click(object sender, RoutedEventArgs e)
+        {
+            if (string.IsNullOrEmpty(Top_Asset_File))
+            {
+                MessageBox.Show("请先选择吊顶文件");
+                return;
+            }
+            MaxscriptSDK.ExecuteMaxscriptCommand(@"mergeMAXFile """ + EscapeMaxscriptString(Top_Asset_File) + @""" #select");
+        }
+
+        private void One_KeyCondole_Expanded(object sender, RoutedEventArgs e)
+        {
+            Post_info_to_server("KeyCondole");
+        }
+
 
 
         /// <summary>
@@ -623,6 +688,16 @@ Ray_One_off_light()
             }
         }
 
+        private void Delete_Render_Pre_Click(object sender, RoutedEventArgs e)
+        {
+            string preset = Path.Combine(Renderbus_path() + @"RenderPreset", Render_Pre.Text);
+            if (File.Exists(preset))
+            {
+                File.Delete(preset);
+            }
+            Render_Pre.Items.Remove(Render_Pre.Text);
+        }
+
         private void Load_Render_Pre_Click(object sender, RoutedEventArgs e)
         {
             MaxscriptSDK.ExecuteMaxscriptCommand(@" renderpresets.LoadAll 0 (""C:\\Renderbus\\""+@""\RenderPreset\""+""" + EscapeMaxscriptString(Render_Pre.Text) + "\")");
@@ -717,6 +792,14 @@ Ray_One_off_light()
 
             MessageBox.Show("清理完成");
 
+        }
+
+        private void One_Scene_Optimize_Click(object sender, RoutedEventArgs e)
+        {
+            MaxscriptSDK.ExecuteMaxscriptCommand(@"gc()
+clearUndoBuffer()
+freeSceneBitmaps()");
+            MessageBox.Show("优化完成");
         }
 
         private void Clean_Select_All_Click(object sender, RoutedEventArgs e)

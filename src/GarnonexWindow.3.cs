@@ -3,7 +3,6 @@ using Microsoft.Win32;
 using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Controls;
-using MaxCustomControls;
 using ManagedServices;
 
 namespace Garnonex
@@ -13,13 +12,6 @@ namespace Garnonex
     /// </summary>
     public partial class GarnonexWindow : Window
     {
-        /// <summary>
-        /// This button is declared here rather than generated from the XAML. Unless something
-        /// assigns it before HookUpLayoutEvents runs, the subscription further down throws
-        /// NullReferenceException.
-        /// </summary>
-        internal System.Windows.Controls.Button Corona_MtlSubdiv_Button;
-
         /// <summary>
         /// Wires every toolbar control to its handler. Call it once per window instance: each call
         /// adds another subscription, so a second call would make every click run its handler
@@ -38,9 +30,9 @@ namespace Garnonex
 
             // Top_Mouse_Grid uses MouseDown rather than Click because a Grid has no Click event.
             // Close_Garnonex_Tool and Dock_Img use mouse events for the same reason.
-            Top_Mouse_Grid.MouseDown += Top_Mouse_Grid_MouseDown;
+            Top_Mouse_Grid.MouseDown += Ray_ToolBarl_MouseDown;
             Close_Garnonex_pos.Click += Close_Garnonex_pos_Click;
-            Close_Garnonex_Tool.MouseDown += Close_Garnonex_Tool_MouseDown;
+            Close_Garnonex_Tool.MouseDown += Ray_Exit_Click;
             Dock_Img.MouseLeftButtonUp += Dock_Img_MouseLeftButtonUp;
 
             Paste_Cad_Button.Click += PasteCad_Click;

@@ -33,6 +33,7 @@ namespace Garnonex {
 		/*-------------------------------------------------------------------------*/
         public GarnonexWindow() {
             InitializeComponent();
+            HookUpLayoutEvents();
             var wndHelper = new WindowInteropHelper(this);
             // Owning the window by the 3ds Max main window keeps it above Max and makes it
             // minimise and close along with Max.
@@ -219,6 +220,36 @@ RayDLL_RUN.Height = max_view.h
 			// is placed before the first tick.
 			RayTool_pos.Interval = new TimeSpan(0, 0, 0, 2);
 			RayTool_pos.Start();
+		}
+		private void Window_Closed(object sender, EventArgs e) {
+			RayTool_pos.Stop();
+			RayTool_dock.Stop();
+		}
+		//Mouse away: the dock timer slides the panel away once.
+		private void Garnonex_Window_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e) {
+			RayTool_dock.Start();
+		}
+		private void Garnonex_Window_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e) {
+			RayTool_dock.Stop();
+			if(!_Expand)
+			{
+				Ray_AdAnimation(-200,0);//--Interface slide out
+				_Expand = true;
+			}
+		}
+		//Slides the panel's content sideways, from one offset to the other.
+		private void Ray_AdAnimation(double from, double to) {
+			var transform = new TranslateTransform();
+			((FrameworkElement)Content).RenderTransform = transform;
+			var animation = new DoubleAnimation { From = from, To = to, Duration = TimeSpan.FromMilliseconds(300) }.CreateClock();
+			transform.ApplyAnimationClock(TranslateTransform.XProperty, animation);
+		}
+		//Unpin: the panel stays where the user drags it.
+		private void Close_Garnonex_pos_Click(object sender, RoutedEventArgs e) {
+			RayTool_pos.Stop();
+		}
+		private void Dock_Img_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e) {
+			Window_Loaded(sender, e);
 		}
 	}
 }

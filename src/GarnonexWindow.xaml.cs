@@ -236,6 +236,67 @@ for i in Ray_Scene_MtlMap_list do
 		}
 		#endregion
 
+		#region 材质库
+		/// <summary>
+		/// The material library stands in MaterialLib beside the RenderPreset folder, a folder a
+		/// category, each holding a .jpg picture and a .mat library of the same name a material.
+		/// </summary>
+		private static string MaterialLib_path()
+		{
+			return Renderbus_path() + "MaterialLib";
+		}
+		private void Material_Finishing_Expander_Expanded(object sender, RoutedEventArgs e)
+		{
+			Directory.CreateDirectory(MaterialLib_path());
+			Material_Mat_ComboBox.Items.Clear();
+			foreach (string category in Directory.GetDirectories(MaterialLib_path()))
+			{
+				Material_Mat_ComboBox.Items.Add(Path.GetFileName(category));
+			}
+		}
+		private void Material_Mat_ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			Get_Material_Mat_Click(sender, e);
+		}
+		/// <summary>
+		/// One item a picture of the chosen category, named after the file and showing it; its Tag
+		/// keeps the picture's path.
+		/// </summary>
+		private void Get_Material_Mat_Click(object sender, RoutedEventArgs e)
+		{
+			ListBox_Material_Mat.Items.Clear();
+			if (Material_Mat_ComboBox.SelectedItem == null)
+			{
+				return;
+			}
+			foreach (string image in new ImageLoad(Path.Combine(MaterialLib_path(), Material_Mat_ComboBox.SelectedItem.ToString())).Images)
+			{
+				ListBoxItem setImage = new ListBoxItem();
+				setImage.Height = 65;
+				setImage.Content = Path.GetFileNameWithoutExtension(image);
+				setImage.Tag = image;
+				setImage.Background = new ImageBrush(new System.Windows.Media.Imaging.BitmapImage(new Uri(image)));
+				ListBox_Material_Mat.Items.Add(setImage);
+			}
+		}
+		/// <summary>
+		/// Assigns the first material of the .mat library beside the picture to the selection.
+		/// </summary>
+		private void ListBox_Material_Mat_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+		{
+			ListBoxItem item = ListBox_Material_Mat.SelectedItem as ListBoxItem;
+			if (item == null)
+			{
+				return;
+			}
+			string matFile = EscapeMaxscriptString(Path.ChangeExtension((string)item.Tag, ".mat"));
+			MaxscriptSDK.ExecuteMaxscriptCommand(@"try(
+	R_Mat_lib = loadTempMaterialLibrary """ + matFile + @"""
+	if R_Mat_lib != undefined and R_Mat_lib.count > 0 do (for obj in selection do obj.material = R_Mat_lib[1])
+)catch()");
+		}
+		#endregion
+
 		#region rayHide
 		/// <summary>
 		/// Box-picking the whole viewport selects what is currently in view. Inverting that
@@ -749,15 +810,38 @@ fn Ray_subdivs_light  subdivs_text= (
             {
             }
         }
+        /// <summary>
+        /// Adds the picked MAXScript file to the [UserScript] section that Read takes, keyed by
+        /// its file name, and rebuilds the buttons.
+        /// </summary>
+        private void R_Add_CustomScript_Click(object sender, RoutedEventArgs e)
+        {
+            var openFileDialog = new Microsoft.Win32.OpenFileDialog();
+            if (InitialDialog(openFileDialog, "Open", "MAXScript files (*.ms;*.mse;*.mcr)|*.ms;*.mse;*.mcr"))
+            {
+                Directory.CreateDirectory(Renderbus_path());
+                WritePrivateProfileString("UserScript", Path.GetFileName(openFileDialog.FileName), openFileDialog.FileName, @"C:\\Renderbus\\UserConfig.ini");
+                Read(@"C:\\Renderbus\\UserConfig.ini");
+            }
+        }
+        /// <summary>
+        /// A button captioned with the script's file name, whose click runs the script.
+        /// </summary>
+        public void CreateButton(int index, string path)
+        {
+            Button button = new Button();
+            button.Content = Path.GetFileName(path);
+            button.Click += (sender, e) => MaxscriptSDK.ExecuteMaxscriptCommand("filein \"" + EscapeMaxscriptString(path) + "\"");
+            CustomScript_StackPanel.Children.Add(button);
+        }
         #endregion
 
 
-        private void VrayMtl_To_Standard_Click(object sender, RoutedEventArgs e)
-		{
-			// Objects already given a converted material are dropped by fl_minusArr, so each
-			// object is converted once. Multimaterials are converted recursively, sub-material by
-			// sub-material.
-			string str = @"
+		// Objects already given a converted material are dropped by fl_minusArr, so each
+		// object is converted once. Multimaterials are converted recursively, sub-material by
+		// sub-material. The handlers call standard_to_vraymtl or vraymtl_to_standard, with the
+		// radio button's state as text for its mode argument.
+		private const string Material_Convert_Script = @"
 fn fl_minusArr arrAll arrExclude  =
 (	local a=arrAll.count
  	local b=arrExclude.count
@@ -979,10 +1063,26 @@ fn  vraymtl_to_standard values =
 )
 
 ";
-			// Only vraymtl_to_standard is called. Its mode argument is the radio button's state as
-			// text.
-			string ss = str + "" + " vraymtl_to_standard \"" + Material_switch_RadioButton.IsChecked.ToString()+"\"";
+        private void VrayMtl_To_Standard_Click(object sender, RoutedEventArgs e)
+		{
+			string ss = Material_Convert_Script + "" + " vraymtl_to_standard \"" + Material_switch_RadioButton.IsChecked.ToString()+"\"";
 			MaxscriptSDK.ExecuteMaxscriptCommand(ss);
+		}
+
+		private void Standard_To_VrayMtl_Click(object sender, RoutedEventArgs e)
+		{
+			MaxscriptSDK.ExecuteMaxscriptCommand(Material_Convert_Script + " standard_to_vraymtl \"" + Material_switch_RadioButton.IsChecked.ToString() + "\"");
+		}
+
+		//Resets the 24 Material Editor slots.
+		private void CleanMtl_To_VrayMtl_Click(object sender, RoutedEventArgs e)
+		{
+			MaxscriptSDK.ExecuteMaxscriptCommand("for i = 1 to 24 do meditMaterials[i] = VRayMtl()");
+		}
+
+		private void CleanMtl_To_Standard_Click(object sender, RoutedEventArgs e)
+		{
+			MaxscriptSDK.ExecuteMaxscriptCommand("for i = 1 to 24 do meditMaterials[i] = Standard()");
 		}
     }
 }
