@@ -16,12 +16,18 @@ namespace Garnonex.Tests
             return template;
         }
 
+        private static string Scene(string folder)
+        {
+            string scene = Path.Combine(folder, "scene.max");
+            File.WriteAllText(scene, "scene");
+            return scene;
+        }
+
         [Fact]
         public void SubTask_SubmitsOneTaskPerCameraThroughTheClient()
         {
             string folder = Client.NewFolder();
-            string scene = Path.Combine(folder, "scene.max");
-            File.WriteAllText(scene, "scene");
+            string scene = Scene(folder);
             SubmitMax submitMax = Client.StartedSubmitMax();
             Assert.Equal("0", submitMax.isClient().Trim());
             submitMax.MaxFile = scene;
@@ -58,8 +64,7 @@ namespace Garnonex.Tests
         public void SubTask_ReturnsItsErrors()
         {
             string folder = Client.NewFolder();
-            string scene = Path.Combine(folder, "scene.max");
-            File.WriteAllText(scene, "scene");
+            string scene = Scene(folder);
             SubmitMax submitMax = Client.StartedSubmitMax();
 
             Assert.Equal("提交作业失败，场景配置文件不存在", submitMax.subTask(scene, "3ds Max 2018", Path.Combine(folder, "absent.cfg")));
