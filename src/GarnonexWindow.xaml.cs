@@ -238,8 +238,8 @@ for i in Ray_Scene_MtlMap_list do
 
 		#region 材质库
 		/// <summary>
-		/// The material library stands in MaterialLib beside the RenderPreset folder, a folder a
-		/// category, each holding a .jpg picture and a .mat library of the same name a material.
+		/// The material library stands in MaterialLib beside the RenderPreset folder: one folder per
+		/// category, holding for each material a .jpg picture and a .mat library of the same name.
 		/// </summary>
 		private static string MaterialLib_path()
 		{
