@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -68,7 +69,7 @@ namespace Garnonex.Tests
             SubmitMax submitMax = Client.StartedSubmitMax();
 
             Assert.Equal("提交作业失败，场景配置文件不存在", submitMax.subTask(scene, "3ds Max 2018", Path.Combine(folder, "absent.cfg")));
-            string tooMany = string.Join("[,]", new string[21]).Replace("[,]", "Cam[,]") + "Cam";
+            string tooMany = string.Join("[,]", Enumerable.Repeat("Cam", 21));
             Assert.Equal("提交作业失败，相机个数超过20个", submitMax.subTask(scene, "3ds Max 2018", Template(folder, tooMany)));
 
             Constant.RENDER_CMD = Path.Combine(folder, "rendercmd.exe");
