@@ -21,9 +21,9 @@ namespace Garnonex
 
 
             // Every byte order mark handled here starts with 0xEF or higher, so any lower first
-            // byte goes straight to the ANSI default. UTF-8 is recognised from its first two mark
-            // bytes only.
-            if (buffer[0] >= 0xEF)
+            // byte, or a file shorter than two bytes, goes straight to the ANSI default. UTF-8 is
+            // recognised from its first two mark bytes only.
+            if (buffer.Length == 2 && buffer[0] >= 0xEF)
             {
                 if (buffer[0] == 0xEF && buffer[1] == 0xBB)
                 {
@@ -72,7 +72,7 @@ namespace Garnonex
             FileStream oldFs = new FileStream(filePath, FileMode.Open);
             StreamReader sr = new StreamReader(oldFs, oldEncoding);
 
-            FileStream newFs = new FileStream(filePath + ".temp", FileMode.OpenOrCreate);
+            FileStream newFs = new FileStream(filePath + ".temp", FileMode.Create);
             BinaryWriter bw = new BinaryWriter(newFs, newEncoding);
 
             Char[] charBuffer = new Char[1024];

@@ -137,7 +137,7 @@ namespace Garnonex
 
             CommonUtil.printToMax(content);
 
-            FileStream fs = new FileStream(plugCfg, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            FileStream fs = new FileStream(plugCfg, FileMode.Create, FileAccess.Write, FileShare.None);
             StreamWriter sw = new StreamWriter(fs);
             sw.Write(content);
             sw.Flush();
@@ -223,7 +223,7 @@ namespace Garnonex
             String uploadCfg = Constant.PROJECT_DIR + "\\" + taskId + "\\" + "upload.list";
 
             CommonUtil.printToMax(uploadCfg);
-            FileStream fs = new FileStream(uploadCfg, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            FileStream fs = new FileStream(uploadCfg, FileMode.Create, FileAccess.Write, FileShare.None);
             StreamWriter sw = new StreamWriter(fs);
 
             sw.WriteLine("[texture]");
@@ -295,7 +295,7 @@ namespace Garnonex
 
             CommonUtil.printToMax(content);
 
-            FileStream fs = new FileStream(plugCfg, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            FileStream fs = new FileStream(plugCfg, FileMode.Create, FileAccess.Write, FileShare.None);
             StreamWriter sw = new StreamWriter(fs);
             sw.Write(content);
             sw.Flush();

@@ -37,11 +37,18 @@ namespace Garnonex.Tests
             project.MaxVersion = "3ds Max 2020";
             project.Renderer = "vray3.6";
             project.PluginArray = new[] { "forest|6.2", "railclone|3.0" };
+            string plugins = Path.Combine(Constant.PROJECT_DIR, taskId, "plugins.cfg");
+            File.WriteAllText(plugins, new string('x', 300));
 
             FileUtil.writePlguinCfg(taskId, project);
 
             Assert.Equal("{u'3rdPartyShaders': {}, u'renderSoftware': u'3ds Max', u'softwareVer' : u'2020',u'plugins': {'vray':'3.6',u'forest' : u'6.2',u'railclone' : u'3.0'}}",
-                File.ReadAllText(Path.Combine(Constant.PROJECT_DIR, taskId, "plugins.cfg")));
+                File.ReadAllText(plugins));
+
+            FileUtil.writePlguinCfg(taskId, new System.Collections.Generic.Dictionary<string, string> { { "maxVersion", "3ds Max 2018" } });
+
+            Assert.Equal("{u'3rdPartyShaders': {}, u'renderSoftware': u'3ds Max', u'softwareVer' : u'2018',u'plugins': {'maxVersion':'3ds Max 2018'}}",
+                File.ReadAllText(plugins));
         }
 
         [Fact]
@@ -58,6 +65,8 @@ namespace Garnonex.Tests
             Assert.Same(Encoding.BigEndianUnicode, code(new byte[] { 0xFE, 0xFF, 0, 0x41 }));
             Assert.Same(Encoding.Unicode, code(new byte[] { 0xFF, 0xFE, 0x41, 0 }));
             Assert.Same(Encoding.Default, code(new byte[] { 0x41, 0x42 }));
+            Assert.Same(Encoding.Default, code(new byte[0]));
+            Assert.Same(Encoding.Default, code(new byte[] { 0xFF }));
 
             string converted = Path.Combine(folder, "converted.txt");
             File.WriteAllText(converted, "渲染 text", new UTF8Encoding(true));
