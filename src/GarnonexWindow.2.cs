@@ -678,8 +678,9 @@ Ray_One_off_light()
             // The list is cleared first, so reopening the drop-down does not duplicate entries.
             Render_Pre.Items.Clear(); //加载到comboBox前先做清空 
 
-            // The DirectoryInfo.GetFiles call here throws if the folder does not exist yet.
+            // Before any preset is saved the folder does not exist, and the list stays empty.
             DirectoryInfo folder = new DirectoryInfo(Renderbus_path() + @"RenderPreset");
+            if (!folder.Exists) return;
             foreach (FileInfo file in folder.GetFiles())
             {
                 string aa = file.Name;
@@ -755,7 +756,7 @@ Ray_One_off_light()
 				for a in bProp do
 				(
 					p = getProperty b a
-					if classOf p == missing_texturemap do try setProperty b bProp undefined catch()
+					if classOf p == missing_texturemap do try setProperty b a undefined catch()
 				)
 			)
 			return szMissing.count
@@ -960,7 +961,7 @@ for i in Ray_Scene_MtlMap_list do
             {
                 // The folder is deleted and recreated before any thumbnail is written, so stale
                 // bitmaps from earlier runs never reach the list.
-                await Task.Run(() => { this.Dispatcher.BeginInvoke((Action)(() =>
+                await Task.Run(() => { this.Dispatcher.Invoke((Action)(() =>
                 {
                     if (Directory.Exists(@"C:\Renderbus\Material"))
                     {

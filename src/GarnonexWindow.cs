@@ -121,7 +121,7 @@ RayDLL_RUN.Height = max_view.h
 				// These ServicePointManager settings are process-wide and also affect every other
 				// web request made inside Max. The later Expect100Continue assignment wins, so it
 				// ends up false.
-				ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
+				ServicePointManager.SecurityProtocol = SecurityProtocolType.SystemDefault;
 				ServicePointManager.DefaultConnectionLimit = 500;
 				ServicePointManager.Expect100Continue = true;
 				ServicePointManager.CheckCertificateRevocationList = false;

@@ -30,9 +30,9 @@ namespace Garnonex
 	{
 		#region 材质显示
 		/// <summary>
-		/// Runs on a worker thread started by Modify_Mtl_list_Click. The 200 ms pause lets the
-		/// reset that the click queued on the dispatcher (folder recreated, list cleared, spinner
-		/// shown) run before this Invoke queues its own work at the same priority.
+		/// Runs on a worker thread started by Modify_Mtl_list_Click, after its reset (folder
+		/// recreated, list cleared, spinner shown). The 200 ms pause lets the spinner render
+		/// before this Invoke blocks the UI thread.
 		/// </summary>
 		private void Modify_Mtl_UI()
 		{
@@ -153,10 +153,9 @@ for i in Ray_Scene_MtlMap_list do
 			{
 				await Task.Run((() =>
 					{
-						// BeginInvoke is not awaited, so this reset is only queued when Task.Run
-						// completes. The thread started below depends on the pause in
-						// Modify_Mtl_UI to run after it.
-						Dispatcher.BeginInvoke(
+						// Invoke waits for this reset, so it is done before the thread below starts,
+						// and a failure to delete the folder reaches the catch.
+						Dispatcher.Invoke(
 							new Action((() =>
 							{
 								(sender as Button).IsEnabled = false;
@@ -222,6 +221,7 @@ for i in Ray_Scene_MtlMap_list do
 					MemoryStream ms = new MemoryStream();
 					images.Save(ms, ImageFormat.Png);
 					images.Dispose();
+					ms.Position = 0;
 					ImageBrush imageBrush = new ImageBrush();
 					ImageSourceConverter imgSourceConver = new ImageSourceConverter();
 					imageBrush.ImageSource = (System.Windows.Media.ImageSource)imgSourceConver.ConvertFrom(ms);
@@ -805,6 +805,7 @@ fn Ray_subdivs_light  subdivs_text= (
                         CreateButton(1, ini.ToString());
                     }
                 }
+                sr.Close();
             }
             catch
             {
@@ -1065,13 +1066,13 @@ fn  vraymtl_to_standard values =
 ";
         private void VrayMtl_To_Standard_Click(object sender, RoutedEventArgs e)
 		{
-			string ss = Material_Convert_Script + "" + " vraymtl_to_standard \"" + Material_switch_RadioButton.IsChecked.ToString()+"\"";
+			string ss = Material_Convert_Script + "" + " vraymtl_to_standard \"" + Material_switch_RadioButton.IsChecked.ToString().ToLower()+"\"";
 			MaxscriptSDK.ExecuteMaxscriptCommand(ss);
 		}
 
 		private void Standard_To_VrayMtl_Click(object sender, RoutedEventArgs e)
 		{
-			MaxscriptSDK.ExecuteMaxscriptCommand(Material_Convert_Script + " standard_to_vraymtl \"" + Material_switch_RadioButton.IsChecked.ToString() + "\"");
+			MaxscriptSDK.ExecuteMaxscriptCommand(Material_Convert_Script + " standard_to_vraymtl \"" + Material_switch_RadioButton.IsChecked.ToString().ToLower() + "\"");
 		}
 
 		//Resets the 24 Material Editor slots.

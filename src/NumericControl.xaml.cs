@@ -84,7 +84,8 @@ namespace Garnonex
             if (ValueText.IsSelectionActive && ValueText.Text != null )
             {
 
-                Value += Increment;
+                // The buttons' handlers step in the wheel's direction and keep to the limits.
+                if (e.Delta > 0) UpButton_Click(sender, e); else DownButton_Click(sender, e);
 
 
             }
