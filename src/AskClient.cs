@@ -54,7 +54,7 @@ namespace Garnonex
                 CommonUtil.printToMax(ret);
                 return ret;
             }
-            catch(Exception e)
+            catch (Exception)
             {
                 CommonUtil.printToMax("-----Subtask Failed-----");
                 // "-99" tells the caller an exception was thrown. "-777" means the client was not
@@ -82,7 +82,7 @@ namespace Garnonex
                 CommonUtil.printToMax("-----Subtask End-----");
                 return "0";
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 CommonUtil.printToMax("-----Subtask Failed-----");
                 return "-99";

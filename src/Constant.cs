@@ -1,7 +1,6 @@
 namespace Garnonex
 {
     using System;
-    using System.Collections.Generic;
     using System.IO;
 
     internal class Constant
@@ -44,7 +43,6 @@ namespace Garnonex
 
             CommonUtil.printToMax("envIni:" + envIni);
 
-            List<String> arrayList = new List<String>();
             if (File.Exists(envIni))
             {
                 CommonUtil.printToMax("envini exists");

@@ -17,7 +17,7 @@ namespace Garnonex
             List<string> list = new List<string>();
             while ((line = sr.ReadLine()) != null)
             {
-                list.Add(line.ToString());
+                list.Add(line);
             }
 
             sr.Close();
@@ -90,7 +90,7 @@ namespace Garnonex
                     //即 相对路劲 如 rwarong.jpg
                     String dir = Path.GetDirectoryName(maxFile);
 
-                    dir = dir.Replace("\\", "/").Replace(":", ""); ;
+                    dir = dir.Replace("\\", "/").Replace(":", "");
 
                     return analyseDir + dir + "/" + file;
                 }
@@ -106,10 +106,10 @@ namespace Garnonex
         /// maxVersion itself, is listed under plugins. A missing "maxVersion" key throws
         /// KeyNotFoundException.
         /// </summary>
-        public static void writePlguinCfg(String taskId, Dictionary<String, String> picPluginDict)
+        public static void writePluginCfg(String taskId, Dictionary<String, String> picPluginDict)
         {
-            String mayaVersion = picPluginDict["maxVersion"];
-            CommonUtil.printToMax("_______writePlguinCfg______");
+            String maxVersion = picPluginDict["maxVersion"];
+            CommonUtil.printToMax("_______writePluginCfg______");
             String plugCfg = Constant.PROJECT_DIR + "\\" + taskId + "\\" + "plugins.cfg";
 
 
@@ -117,7 +117,7 @@ namespace Garnonex
 
             String content = "{u'3rdPartyShaders': {}, u'renderSoftware': u'3ds Max',";
             // "3ds Max 2018" becomes "2018".
-            content = content + " u'softwareVer' : u'" + mayaVersion.Replace("3ds Max ", "") + "',";
+            content = content + " u'softwareVer' : u'" + maxVersion.Replace("3ds Max ", "") + "',";
                
             content = content + "u'plugins': {";
             CommonUtil.printToMax(content);
@@ -249,11 +249,11 @@ namespace Garnonex
         /// A renderer starting with "vray" is listed as vray with the rest as its version, e.g.
         /// "vray3.6" gives 'vray':'3.6'. Any other renderer is used as both key and value.
         /// </summary>
-        public static void writePlguinCfg(String taskId, Project CurrentProject)
+        public static void writePluginCfg(String taskId, Project CurrentProject)
         {
 
 
-            CommonUtil.printToMax("_______writePlguinCfg______");
+            CommonUtil.printToMax("_______writePluginCfg______");
             String plugCfg = Constant.PROJECT_DIR + "\\" + taskId + "\\" + "plugins.cfg";
 
 

@@ -4,7 +4,7 @@ namespace Garnonex
 
     /// <summary>
     /// Plain holder for the scene description. PluginArray items use the "name|version" form read
-    /// by FileUtil.writePlguinCfg.
+    /// by FileUtil.writePluginCfg.
     /// </summary>
     internal class Project
     {

@@ -66,9 +66,9 @@ namespace Garnonex
 
         }
 
-        private void writePlguinCfg(String taskId, Dictionary<String, String> picPluginDict)
+        private void writePluginCfg(String taskId, Dictionary<String, String> picPluginDict)
         {
-            FileUtil.writePlguinCfg(taskId, picPluginDict);
+            FileUtil.writePluginCfg(taskId, picPluginDict);
         }
 
 
@@ -229,15 +229,15 @@ namespace Garnonex
         /// </summary>
         public String macro()
         {
-            String bat="macroScript 发布任务 category:AgentName (\n" +
+            String submitMacro="macroScript 发布任务 category:AgentName (\n" +
                 " try filein (getDir #scripts + \"\\Garnonex\\submit_max.mse\") catch messagebox \"加载失败，请重新安装插件！\" title:\"示例平台\" \n" +
                 ")";
-            String bat2 = "macroScript 运行客户端 category:AgentName (\n"+
+            String clientMacro = "macroScript 运行客户端 category:AgentName (\n"+
                 " shellLaunch \"http://service.example\" \"\" \n" +
                 ")";
 
-            MaxscriptSDK.ExecuteMaxscriptCommand(bat);
-            MaxscriptSDK.ExecuteMaxscriptCommand(bat2);
+            MaxscriptSDK.ExecuteMaxscriptCommand(submitMacro);
+            MaxscriptSDK.ExecuteMaxscriptCommand(clientMacro);
             return "";
         }
 
@@ -292,7 +292,6 @@ namespace Garnonex
             // The archive is written into the first task's folder, and every task's configuration
             // points at that one file.
             String shareTaskId = taskIdList[0];
-            int shareTaskIdInt = Convert.ToInt32(shareTaskId);
 
 
             String maxZip = packMax(maxFile, shareTaskId);
@@ -303,18 +302,15 @@ namespace Garnonex
                 return "提交作业失败，压缩场景失败";
             }
 
-            Dictionary<String, int> renderableCameraDict = new Dictionary<string, int>();
-
-
             List<String> taskIdSuc = new List<String>();
             List<String> taskIdNoCamera = new List<String>();
             List<String> taskIdNoShare = new List<String>();
             List<String> taskIdNoClient = new List<String>();
 
-            var texureSection = Ini.GetSection("picplugin", renderCfgTemp);
+            var pluginSection = Ini.GetSection("picplugin", renderCfgTemp);
             Dictionary<String, String> dictTexture = Ini.GetSection("texture", renderCfgTemp);
 
-            texureSection["maxVersion"] = maxVersion;
+            pluginSection["maxVersion"] = maxVersion;
 
 
             int index = 0;
@@ -340,17 +336,13 @@ namespace Garnonex
 
                 writeRenderCfg(maxFile, maxZip, renderCfg, taskId, camera, oldRenderableCamera);
                 writeUploadCfg(taskId, uploadListFile, maxFile, maxZip, dictTexture);
-                writePlguinCfg(taskId, texureSection);
-
-                maxVersion.ToLower();
+                writePluginCfg(taskId, pluginSection);
 
 
-                var codeType = FileCodeConvert.GetFileCode(renderCfg);
-                var utf8 = new System.Text.UnicodeEncoding(false, true);
-                System.Text.UTF8Encoding utf8WithoutBom = new System.Text.UTF8Encoding(false);
+                var utf16 = new UnicodeEncoding(false, true);
                 // Rewrites render.cfg, read as ANSI, as UTF-16 little-endian with a byte order
                 // mark. It must run after writeRenderCfg so the values written there are included.
-                System.IO.File.WriteAllText(renderCfg, System.IO.File.ReadAllText(renderCfg, System.Text.Encoding.Default), utf8);
+                File.WriteAllText(renderCfg, File.ReadAllText(renderCfg, Encoding.Default), utf16);
 
                 String userId = Constant.USER_ID;
                 String platform = Constant.PLATFORM;
@@ -360,9 +352,9 @@ namespace Garnonex
                 // The refreshed values are also used by later tasks.
                 Constant.init();
                 String newUserId = Constant.USER_ID;
-                String newUdccplatform = Constant.PLATFORM;
+                String newPlatform = Constant.PLATFORM;
 
-                if (userId.Equals(newUserId) && platform.Equals(newUdccplatform))
+                if (userId.Equals(newUserId) && platform.Equals(newPlatform))
                 {//检查客户端没有切换账号,或是版本有切换
 
                     String subResult = AskClient.subTask(taskId);

@@ -28,7 +28,7 @@ namespace Garnonex.Tests
         }
 
         [Fact]
-        public void WritePlguinCfg_SplitsVrayAndListsPlugins()
+        public void WritePluginCfg_SplitsVrayAndListsPlugins()
         {
             Client.StartedSubmitMax();
             string taskId = "plugins-" + Guid.NewGuid().ToString("N");
@@ -40,12 +40,12 @@ namespace Garnonex.Tests
             string plugins = Path.Combine(Constant.PROJECT_DIR, taskId, "plugins.cfg");
             File.WriteAllText(plugins, new string('x', 300));
 
-            FileUtil.writePlguinCfg(taskId, project);
+            FileUtil.writePluginCfg(taskId, project);
 
             Assert.Equal("{u'3rdPartyShaders': {}, u'renderSoftware': u'3ds Max', u'softwareVer' : u'2020',u'plugins': {'vray':'3.6',u'forest' : u'6.2',u'railclone' : u'3.0'}}",
                 File.ReadAllText(plugins));
 
-            FileUtil.writePlguinCfg(taskId, new System.Collections.Generic.Dictionary<string, string> { { "maxVersion", "3ds Max 2018" } });
+            FileUtil.writePluginCfg(taskId, new System.Collections.Generic.Dictionary<string, string> { { "maxVersion", "3ds Max 2018" } });
 
             Assert.Equal("{u'3rdPartyShaders': {}, u'renderSoftware': u'3ds Max', u'softwareVer' : u'2018',u'plugins': {'maxVersion':'3ds Max 2018'}}",
                 File.ReadAllText(plugins));
