@@ -37,18 +37,11 @@ namespace Garnonex
                 // This lists only the top folder, without subfolders.
                 foreach (var fi in di.GetFiles())
                 {
-                    var file_name = fi.Name;
                     var file_path = fi.FullName;
-                    var extention = Path.GetExtension(file_path);
-                    var filename = Path.GetFileNameWithoutExtension(file_name);
-                   
-                    var lbi = new ListBoxItem();
-                    lbi.Height = 65;
-                    lbi.Background = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 255, 0, 0));
-                    lbi.Content = filename;
+                    var extension = Path.GetExtension(file_path);
                     // The comparison is exact and case-sensitive, so only files ending in
                     // lowercase ".jpg" are kept, and ".JPG" or ".jpeg" files are left out.
-                    if (extention == ".jpg")
+                    if (extension == ".jpg")
                     {
                         _Images.Add( file_path );
                     }
@@ -94,10 +87,8 @@ namespace Garnonex
         {
             try
             {
-                {
-                    // A null value throws here, so it returns the fallback instead.
-                    return value.ToString();
-                }
+                // A null value throws here, so it returns the fallback instead.
+                return value.ToString();
             }
             catch (Exception)
             {
@@ -115,11 +106,9 @@ namespace Garnonex
         {
             try
             {
-                {
-                    // A null or non-numeric string throws and falls through to DefaultValue.
-                    // Parsing uses the current thread culture, not the culture passed in.
-                    return Double.Parse((string)value);
-                }
+                // A null or non-numeric string throws and falls through to DefaultValue.
+                // Parsing uses the current thread culture, not the culture passed in.
+                return Double.Parse((string)value);
             }
             catch (Exception)
             {
