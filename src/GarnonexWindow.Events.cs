@@ -99,8 +99,7 @@ namespace Garnonex
             Add_Max_Button.Click += Add_Max_Button_Click;
 
             R_Add_CustomScript.Click += R_Add_CustomScript_Click;
-            // The Click of Ray_Custom goes to a handler named as an Expanded handler.
-            Ray_Custom.Click += Ray_Custom_Expanded;
+            Ray_Custom.Click += Ray_Custom_Click;
         }
     }
 }

@@ -28,9 +28,7 @@ namespace Garnonex
     {
         public static string getmaxscriptDir()
         {
-            string maxscriptDir;
-            maxscriptDir = PathSDK.GetDirectoryPath(PathSDK.DirectoryID.MAXStartupScripts);
-            return maxscriptDir;
+            return PathSDK.GetDirectoryPath(PathSDK.DirectoryID.MAXStartupScripts);
         }
 
         private void PasteMax_Click(object sender, RoutedEventArgs e)
@@ -203,11 +201,11 @@ for lay in imLays do
         public void MAX_SHOW(string rollout_info)
         {
             string[] rollout_info_list = rollout_info.Split(',');
-            int BL = int.Parse(rollout_info_list[0]);
-            int DD = int.Parse(rollout_info_list[1]);
+            int left = int.Parse(rollout_info_list[0]);
+            int top = int.Parse(rollout_info_list[1]);
             this.WindowStartupLocation = WindowStartupLocation.Manual;
-            this.Left = BL;
-            this.Top = DD;
+            this.Left = left;
+            this.Top = top;
             this.Show();
             Post_info_to_server("User_Loading");
 
@@ -381,15 +379,14 @@ closeAllGroups obj
         private void ValueText_TextChanged(object sender, TextChangedEventArgs e)
         {
 
-            Regex regex = new Regex("[^0-9.-]+");
         }
         #endregion
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
 
-            double XX = 12;
-            MaxscriptSDK.ExecuteMaxscriptCommand(@"Vray_MtlSubdiv_Value = " + XX.ToString() + @"--Vray_MtlSubdiv_Value = 13
+            double subdivs = 12;
+            MaxscriptSDK.ExecuteMaxscriptCommand(@"Vray_MtlSubdiv_Value = " + subdivs.ToString() + @"--Vray_MtlSubdiv_Value = 13
 
 fn vrMatSubdivs = (
 	
@@ -434,7 +431,7 @@ try(
 
         private void Rename_Model_Click(object sender, RoutedEventArgs e)
         {
-            string xx = EscapeMaxscriptString(Rename_TextBox.Text);
+            string newName = EscapeMaxscriptString(Rename_TextBox.Text);
             // Names get a running suffix starting at 0. For example, "Wall" gives Wall0, Wall1,
             // and so on. The selection is used when it is not empty; otherwise every object in the
             // scene is renamed.
@@ -462,7 +459,7 @@ Fn Ray_Rename Text_name = (
 	
 )
 
- Ray_Rename """ + xx + @"""");
+ Ray_Rename """ + newName + @"""");
 
 
 
@@ -471,11 +468,11 @@ Fn Ray_Rename Text_name = (
         private void Rename_Mtl_Click(object sender, RoutedEventArgs e)
         {
             Material_Management_Expander.IsExpanded = false;
-            string xx = EscapeMaxscriptString(Rename_TextBox.Text);
+            string newName = EscapeMaxscriptString(Rename_TextBox.Text);
 
             // With Radio 1, scene materials are named "Name_0", "Name_1", and so on. Otherwise the
             // 24 material editor slots are named in slot order.
-            string aa = @"Fn Ray_RenameMtl Text_name  Radio= (
+            string renameMtlScript = @"Fn Ray_RenameMtl Text_name  Radio= (
 	
 	local Mtl_count = 0
 	
@@ -506,11 +503,11 @@ Fn Ray_Rename Text_name = (
 
             if (Rename_Mtl_Edit.IsChecked == true)
             {
-                MaxscriptSDK.ExecuteMaxscriptCommand(aa + @" Ray_RenameMtl """ + xx + @""" 1 ");
+                MaxscriptSDK.ExecuteMaxscriptCommand(renameMtlScript + @" Ray_RenameMtl """ + newName + @""" 1 ");
             }
             else
             {
-                MaxscriptSDK.ExecuteMaxscriptCommand(aa + @" Ray_RenameMtl """ + xx + @""" 2 ");
+                MaxscriptSDK.ExecuteMaxscriptCommand(renameMtlScript + @" Ray_RenameMtl """ + newName + @""" 2 ");
             }
 
 
@@ -518,7 +515,7 @@ Fn Ray_Rename Text_name = (
         #region  材质工具
         private void Vray_MtlSubdiv_Button_Click(object sender, RoutedEventArgs e)
         {
-            string DBC = Vray_MtlSubdiv_Value.Value.ToString();
+            string subdivs = Vray_MtlSubdiv_Value.Value.ToString();
             // The value is passed as a quoted string and converted with "as integer" inside
             // MAXScript. Setting the subdivisions on each material is wrapped in try/catch, so a
             // failure is skipped and the loop moves on. Materials are touched only when the
@@ -545,12 +542,12 @@ Fn Ray_Rename Text_name = (
 )
 
  vrMatSubdivs "" "
-+ DBC + "\"");
++ subdivs + "\"");
         }
 
         private void Corona_MtlSubdiv_Button_Click(object sender, RoutedEventArgs e)
         {
-            string DBC = Cr_MtlSubdiv_Value.Value.ToString();
+            string subdivs = Cr_MtlSubdiv_Value.Value.ToString();
             MaxscriptSDK.ExecuteMaxscriptCommand(@"Fn vrMatSubdivs  Subvalue= (
 	
 	if (classof renderers.production) == vray then
@@ -573,7 +570,7 @@ Fn Ray_Rename Text_name = (
 )
 
  vrMatSubdivs "" "
-+ DBC + "\"");
++ subdivs + "\"");
         }
         #endregion
 
@@ -673,8 +670,6 @@ Ray_One_off_light()
         }
         private void Render_Pre_ComboBox(object sender, EventArgs e)
         {
-            string maxscriptDir;
-            maxscriptDir = getmaxscriptDir();
             // The list is cleared first, so reopening the drop-down does not duplicate entries.
             Render_Pre.Items.Clear(); //加载到comboBox前先做清空 
 
@@ -683,8 +678,7 @@ Ray_One_off_light()
             if (!folder.Exists) return;
             foreach (FileInfo file in folder.GetFiles())
             {
-                string aa = file.Name;
-                Render_Pre.Items.Add(aa);
+                Render_Pre.Items.Add(file.Name);
 
             }
         }
@@ -982,8 +976,8 @@ for i in Ray_Scene_MtlMap_list do
 
             // The thumbnail pass runs on a separate thread so this handler returns at once. The
             // work itself is sent back to the UI thread from there.
-            Thread thrA = new System.Threading.Thread(Scene_Mtl_UI);
-            thrA.Start();
+            Thread thread = new Thread(Scene_Mtl_UI);
+            thread.Start();
         }
         #endregion
     }

@@ -46,10 +46,10 @@ namespace Garnonex {
             RayTool_dock.Interval = TimeSpan.FromSeconds(5);            //Define timing event.
 
             RayTool_pos = new DispatcherTimer();                        //Timing method to keep both interfaces and plugins in sync.
-            RayTool_pos.Tick += new EventHandler(SetNull);              
+            RayTool_pos.Tick += new EventHandler(RayTool_pos_Tick);              
    
         }
-        private void SetNull(object sender, EventArgs e) {
+        private void RayTool_pos_Tick(object sender, EventArgs e) {
             try {
                 // The script finds the child of the Max window whose class is "ViewPanel" and
                 // copies its left, top and height onto the MaxScript global RayDLL_RUN, so the

@@ -208,29 +208,29 @@ for i in Ray_Scene_MtlMap_list do
 				{
 					// The label is the text after the first "-R-". A material name that itself
 					// contains "-R-" is shown only up to that point.
-					string[] newname = Regex.Split(Path.GetFileNameWithoutExtension(Mtl_Map), "-R-");
+					string[] nameParts = Regex.Split(Path.GetFileNameWithoutExtension(Mtl_Map), "-R-");
 
 					ListBoxItem setImage = new ListBoxItem();
 					setImage.Height = 65;
 					setImage.Background = new SolidColorBrush(Color.FromArgb(255, 255, 0, 0));
-					setImage.Content = newname[1];
+					setImage.Content = nameParts[1];
 					// The bitmap is copied into a PNG memory stream and disposed at once. GDI+
 					// keeps a file locked while a Bitmap made from it is alive, and the next
 					// refresh has to delete the folder.
-					Bitmap images = new Bitmap(Mtl_Map);
+					Bitmap bitmap = new Bitmap(Mtl_Map);
 					MemoryStream ms = new MemoryStream();
-					images.Save(ms, ImageFormat.Png);
-					images.Dispose();
+					bitmap.Save(ms, ImageFormat.Png);
+					bitmap.Dispose();
 					ms.Position = 0;
 					ImageBrush imageBrush = new ImageBrush();
-					ImageSourceConverter imgSourceConver = new ImageSourceConverter();
-					imageBrush.ImageSource = (System.Windows.Media.ImageSource)imgSourceConver.ConvertFrom(ms);
+					ImageSourceConverter imageSourceConverter = new ImageSourceConverter();
+					imageBrush.ImageSource = (ImageSource)imageSourceConverter.ConvertFrom(ms);
 					setImage.Background = imageBrush;
 					//写入值
 					ListBox_Material_Copy.Items.Add(setImage);
 				}
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 			}
 		}
@@ -536,7 +536,7 @@ max views redraw
 					tb.SelectionStart = tb.Text.Length;
 				}
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				tb.Text = "1";
 			}
@@ -549,12 +549,11 @@ max views redraw
 			try
 			{
 				string message = ListBox_Material_Copy.SelectedItem.ToString();
-				string message2 = ListBox_Material_Copy.SelectedIndex.ToString();
 				// Assigns to the current selection ($). MAXScript arrays are 1-based, hence the
 				// +1, and the list's order must match Ray_Scene_Mtl_list.
 				MaxscriptSDK.ExecuteMaxscriptCommand(@"$.material =  Ray_Scene_Mtl_list[" + (ListBox_Material_Copy.SelectedIndex + 1).ToString() + "]");
 			}
-			catch (Exception e1)
+			catch (Exception)
 			{
 
 			}
@@ -667,7 +666,7 @@ max views redraw
 				// is ignored.
 				Render_MaxFile_list.Items.RemoveAt(Render_MaxFile_list.SelectedIndex);
 			}
-			catch (Exception e1)
+			catch (Exception)
 			{
 
 			}
@@ -680,7 +679,7 @@ max views redraw
 			// With a selection, only selected VRayLights change; with none, every VRayLight in the
 			// scene changes. The slider value is passed as a string and converted inside the
 			// script.
-			string str = @"
+			string maxscriptCmd = @"
 
 fn Ray_subdivs_light  subdivs_text= (
 	
@@ -715,7 +714,7 @@ fn Ray_subdivs_light  subdivs_text= (
 )
 
 " + " Ray_subdivs_light \"" + Vray_LightSubdiv_Value.Value.ToString() + "\""; 
-			MaxscriptSDK.ExecuteMaxscriptCommand(str);
+			MaxscriptSDK.ExecuteMaxscriptCommand(maxscriptCmd);
 		}
         #endregion
 
@@ -765,7 +764,7 @@ fn Ray_subdivs_light  subdivs_text= (
 		}
 
         #region 个业扩展窗口
-        private void Ray_Custom_Expanded(object sender, RoutedEventArgs e)
+        private void Ray_Custom_Click(object sender, RoutedEventArgs e)
         {
             Post_info_to_server("Custom");
 
@@ -793,16 +792,16 @@ fn Ray_subdivs_light  subdivs_text= (
                 string line;
                 while ((line = sr.ReadLine()) != null)
                 {
-                    Console.WriteLine(line.ToString());
+                    Console.WriteLine(line);
                     // Each line's text before '=' is used as a key in the [UserScript] section,
                     // and its value is read back. Values longer than 1023 characters are
                     // truncated. Only paths to files that exist become buttons.
-                    string[] lineArry = line.Split('=');
-                    StringBuilder ini = new StringBuilder(1024);
-                    GetPrivateProfileString("UserScript", lineArry[0], "", ini, 1024, @"C:\\Renderbus\\UserConfig.ini");
-                    if (File.Exists(ini.ToString()))
+                    string[] lineParts = line.Split('=');
+                    StringBuilder scriptPath = new StringBuilder(1024);
+                    GetPrivateProfileString("UserScript", lineParts[0], "", scriptPath, 1024, @"C:\\Renderbus\\UserConfig.ini");
+                    if (File.Exists(scriptPath.ToString()))
                     {
-                        CreateButton(1, ini.ToString());
+                        CreateButton(1, scriptPath.ToString());
                     }
                 }
                 sr.Close();
@@ -1066,8 +1065,8 @@ fn  vraymtl_to_standard values =
 ";
         private void VrayMtl_To_Standard_Click(object sender, RoutedEventArgs e)
 		{
-			string ss = Material_Convert_Script + "" + " vraymtl_to_standard \"" + Material_switch_RadioButton.IsChecked.ToString().ToLower()+"\"";
-			MaxscriptSDK.ExecuteMaxscriptCommand(ss);
+			string maxscriptCmd = Material_Convert_Script + " vraymtl_to_standard \"" + Material_switch_RadioButton.IsChecked.ToString().ToLower()+"\"";
+			MaxscriptSDK.ExecuteMaxscriptCommand(maxscriptCmd);
 		}
 
 		private void Standard_To_VrayMtl_Click(object sender, RoutedEventArgs e)
