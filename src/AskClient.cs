@@ -14,8 +14,7 @@ namespace Garnonex
             CommonUtil.printToMax("_______isClientOk______");
             string arg = " -ask ";
             CommonUtil.printToMax(Constant.RENDER_CMD + " " + arg);
-            string res = CommonUtil.cmd(Constant.RENDER_CMD, arg);
-            return res;
+            return CommonUtil.cmd(Constant.RENDER_CMD, arg);
         }
 
         /// <summary>
@@ -30,8 +29,7 @@ namespace Garnonex
         public static string askProjectCfg(string projectId,string maxVersion)
         {
             string arg = "-pluginconfig \"" + escapeArg(projectId) + "\" \"" + escapeArg(maxVersion) + "\"";
-            string res = CommonUtil.cmd(Constant.RENDER_CMD, arg);
-            return res;
+            return CommonUtil.cmd(Constant.RENDER_CMD, arg);
         }
 
         public static string getTaskId(int taskCount, string projectId)

@@ -76,12 +76,12 @@ namespace Garnonex
             BinaryWriter bw = new BinaryWriter(newFs, newEncoding);
 
             Char[] charBuffer = new Char[1024];
-            int length = sr.Read(charBuffer, 0, 1024);
+            int length = sr.Read(charBuffer, 0, charBuffer.Length);
             while (length > 0)
             {
                 Byte[] byteBuffer = newEncoding.GetBytes(charBuffer, 0, length);
                 bw.Write(byteBuffer);
-                length = sr.Read(charBuffer, 0, 1024);
+                length = sr.Read(charBuffer, 0, charBuffer.Length);
             }
             sr.Close();
             bw.Close();

@@ -98,7 +98,7 @@ RayDLL_RUN.Height = max_view.h
 			if (File.Exists(iniFilePath)) {
 				var sb = new StringBuilder(1024);
 				// The buffer holds 1024 characters, so longer values come back cut short.
-				GetPrivateProfileString(section, key, def, sb, 1024, iniFilePath);
+				GetPrivateProfileString(section, key, def, sb, sb.Capacity, iniFilePath);
 				return sb.ToString();
 			} else {
 				return "";

@@ -37,7 +37,7 @@ namespace Garnonex
 		private void Modify_Mtl_UI()
 		{
 			Thread.Sleep(200);
-			Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart((() =>
+			Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(() =>
 			{
 
 				// The script reads the 24 Material Editor slots (0 to 23) and saves each thumbnail
@@ -141,7 +141,7 @@ for i in Ray_Scene_MtlMap_list do
 				MaxscriptSDK.ExecuteMaxscriptCommand(maxscriptCmd);
 				_loading.Visibility = System.Windows.Visibility.Hidden;
 				Modify_Mtl_list.IsEnabled = true;
-			})));
+			}));
 		}
 		/// <summary>
 		/// The button stays disabled until Modify_Mtl_UI finishes, which blocks overlapping
@@ -151,12 +151,12 @@ for i in Ray_Scene_MtlMap_list do
 		{
 			try
 			{
-				await Task.Run((() =>
+				await Task.Run(() =>
 					{
 						// Invoke waits for this reset, so it is done before the thread below starts,
 						// and a failure to delete the folder reaches the catch.
 						Dispatcher.Invoke(
-							new Action((() =>
+							new Action(() =>
 							{
 								(sender as Button).IsEnabled = false;
 
@@ -170,10 +170,10 @@ for i in Ray_Scene_MtlMap_list do
 					Directory.CreateDirectory(@"C:\Renderbus\Material");
 								ListBox_Material_Copy.Items.Clear();
 								_loading.Visibility = System.Windows.Visibility.Visible;
-							})), DispatcherPriority.Normal
+							}), DispatcherPriority.Normal
 						);
 
-				}));
+				});
 			}
 			catch
 			{
@@ -798,7 +798,7 @@ fn Ray_subdivs_light  subdivs_text= (
                     // truncated. Only paths to files that exist become buttons.
                     string[] lineParts = line.Split('=');
                     StringBuilder scriptPath = new StringBuilder(1024);
-                    GetPrivateProfileString("UserScript", lineParts[0], "", scriptPath, 1024, @"C:\\Renderbus\\UserConfig.ini");
+                    GetPrivateProfileString("UserScript", lineParts[0], "", scriptPath, scriptPath.Capacity, @"C:\\Renderbus\\UserConfig.ini");
                     if (File.Exists(scriptPath.ToString()))
                     {
                         CreateButton(1, scriptPath.ToString());
