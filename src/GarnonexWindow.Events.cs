@@ -30,7 +30,7 @@ namespace Garnonex
 
             // Top_Mouse_Grid uses MouseDown rather than Click because a Grid has no Click event.
             // Close_Garnonex_Tool and Dock_Img use mouse events for the same reason.
-            Top_Mouse_Grid.MouseDown += Ray_ToolBarl_MouseDown;
+            Top_Mouse_Grid.MouseDown += Ray_ToolBar_MouseDown;
             Close_Garnonex_pos.Click += Close_Garnonex_pos_Click;
             Close_Garnonex_Tool.MouseDown += Ray_Exit_Click;
             Dock_Img.MouseLeftButtonUp += Dock_Img_MouseLeftButtonUp;

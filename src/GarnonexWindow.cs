@@ -152,7 +152,7 @@ RayDLL_RUN.Height = max_view.h
 
         #region Window and animation methods
 		#region Toolbar moves and animation methods
-		private void Ray_ToolBarl_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e) {
+		private void Ray_ToolBar_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e) {
 			try {
 				// DragMove throws unless the left mouse button is down, and that exception is
 				// swallowed here.
@@ -177,10 +177,10 @@ RayDLL_RUN.Height = max_view.h
 			transform.ApplyAnimationClock(ScaleTransform.ScaleYProperty, animation);
 
 		}
-		private void Ray_ToolBarl_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e) {
+		private void Ray_ToolBar_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e) {
 
 		}
-		private void Ray_ToolBarl_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e) {
+		private void Ray_ToolBar_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e) {
 
 		}
 		#endregion
