@@ -13,7 +13,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 
 
-using System.Text.RegularExpressions; 
 
 using Microsoft.Win32;
 
